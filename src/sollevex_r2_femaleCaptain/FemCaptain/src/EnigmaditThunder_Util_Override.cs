@@ -1,0 +1,7 @@
+using System;
+
+namespace EnigmaticThunder.Util
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ManualNetworkRegistrationAttribute : Attribute { }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace R2API.Utils
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ManualNetworkRegistrationAttribute : Attribute { }
+}
