@@ -66,10 +66,11 @@ namespace FemCaptain
             {
                 case "en": //"English"
                     self.SetStringByToken("ALRIVIA_SKIN_FEMCAPTAINSKINDEFINITION_NAME", "Fleet Captain");
-                    self.SetStringByToken("ALRIVIA_SKIN_FEMCAPTAINSKINDEFINITION_NAME", "Grand Admiral");
+                    self.SetStringByToken("ALRIVIA_SKIN_FEMCAPTAINMONSOONSKINDEFINITION_NAME", "Grand Admiral");
                     break;
                 default:
                     self.SetStringByToken("ALRIVIA_SKIN_FEMCAPTAINSKINDEFINITION_NAME", "Fleet Captain");
+                    self.SetStringByToken("ALRIVIA_SKIN_FEMCAPTAINMONSOONSKINDEFINITION_NAME", "Grand Admiral");
                     break;
             }
         }
@@ -112,7 +113,7 @@ namespace FemCaptain
                 SkinDef skinDef = ScriptableObject.CreateInstance<SkinDef>();
                 skinDef.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\FemCaptain\\Icons\\FemCaptainSkinDefinitionIcon.png");
                 skinDef.name = skinName;
-                skinDef.nameToken = "Fleet Captain";
+                skinDef.nameToken = "ALRIVIA_SKIN_FEMCAPTAINSKINDEFINITION_NAME";
                 skinDef.rootObject = model;
 
                 skinDef.baseSkins = new SkinDef[]
@@ -178,7 +179,7 @@ namespace FemCaptain
                 SkinDef skinDef = ScriptableObject.CreateInstance<SkinDef>();
                 skinDef.icon = assetBundle.LoadAsset<Sprite>("Assets\\SkinMods\\FemCaptain\\Icons\\FemCaptainMonsoonSkinDefinitionIcon.png");
                 skinDef.name = skinName;
-                skinDef.nameToken = "Grand Admiral";
+                skinDef.nameToken = "ALRIVIA_SKIN_FEMCAPTAINMONSOONSKINDEFINITION_NAME";
                 skinDef.rootObject = model;
 
                 //This is one way of doing it "Base Skins", to give it an existing skin as well
