@@ -108,7 +108,7 @@ namespace RoR2
         public static void SetBodyPrefabs(GameObject[] prefabs)
         {
             bodyPrefabs = prefabs;
-            skins = prefabs.Select(prefab => prefab.GetComponentInChildren<ModelSkinController>()?.skins ?? new SkinDef[0]).ToArray();
+            skins = prefabs.Select(prefab => prefab.GetComponentInChildren<ModelSkinController>().skins).ToArray();
             availability.MakeAvailable();
         }
 

@@ -10,8 +10,13 @@ using Xunit;
 
 public class GameStart
 {
-    public readonly Language English = Host.Start("en");
-    public readonly GameObject Body = BodyCatalog.FindBodyPrefab("CaptainBody");
+    public readonly GameObject Body;
+
+    public GameStart()
+    {
+        Host.Start("en");
+        Body = BodyCatalog.FindBodyPrefab("CaptainBody");
+    }
 }
 
 public class PluginTests : IClassFixture<GameStart>
