@@ -148,7 +148,7 @@ namespace FemCaptain
                 MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0]
             };
 
-            LoadoutAPI.SkinDefInfo femcaptain2SkinDefInfo = new LoadoutAPI.SkinDefInfo
+            LoadoutAPI.SkinDefInfo femCaptainAdmiralSkinDefInfo = new LoadoutAPI.SkinDefInfo
             {
                 Icon = LoadoutAPI.CreateSkinIcon(Color.white, new Color(0.882f, 0.803f, 0.419f), Color.cyan, Color.yellow),
                 Name = "CAPTAINFEMADMIRAL_SKIN",
@@ -258,7 +258,7 @@ namespace FemCaptain
             skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(femCaptainSkinDefInfo);
 
             System.Array.Resize(ref skinController.skins, skinController.skins.Length + 1);
-            skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(femcaptain2SkinDefInfo);
+            skinController.skins[skinController.skins.Length - 1] = LoadoutAPI.CreateNewSkinDef(femCaptainAdmiralSkinDefInfo);
 
             SkinDef[][] skins = Reflection.GetFieldValue<SkinDef[][]>(typeof(BodyCatalog), "skins");
             skins[BodyCatalog.FindBodyIndex(captainBodyPrefab)] = skinController.skins;
